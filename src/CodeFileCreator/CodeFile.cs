@@ -118,10 +118,9 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CodeFileCreator
             // backup
             if (createBackupFile && File.Exists(m_FullFilePath))
             {
-                // The backup goes to the current working directory, not next to the file, and the
-                // extension is dropped, so "a.c" and "a.h" share "a.bak" and the later copy
-                // overwrites the earlier.
-                string backupName = Path.GetFileNameWithoutExtension(m_FullFilePath) + ".bak";
+                // The backup goes next to the file and the extension is replaced, so "a.c" and
+                // "a.h" share "a.bak" and the later copy overwrites the earlier.
+                string backupName = Path.ChangeExtension(m_FullFilePath, ".bak");
                 System.IO.File.Copy(m_FullFilePath, backupName, true);
             }
 

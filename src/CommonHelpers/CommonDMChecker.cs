@@ -81,9 +81,8 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CommonHelpers
         {
             IEnumerable<int> membershipIds = GetMembershipIdsByController(controller);
 
-            // HasFlag with RX | MON is true only when both RX and MON are set, so a request for RX
-            // alone or MON alone skips the in-port scan and only out-port memberships are checked.
-            if (eMembershipDirection.HasFlag(EMembershipDirection.RX | EMembershipDirection.MON))
+            // In-ports are scanned when RX or MON is requested.
+            if (eMembershipDirection.HasFlag(EMembershipDirection.RX) || eMembershipDirection.HasFlag(EMembershipDirection.MON))
             {
                 foreach (IObjectBase inPort in BusCfgEntities.CommunicationController.Relations.IsParentOfBusCfgInPort.Children(controller))       // InPorts
                 {
@@ -201,9 +200,8 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CommonHelpers
         {
             string configPostfix = String.Empty;
 
-            // The project settings are read from the static BusCfgEntities, not from the
-            // torneTecNodeData argument; First throws when there are no project settings.
-            IObjectBase projectSettingsElement = BusCfgEntities.ProjectSettings.TopNodes.First();
+            // First throws when there are no project settings.
+            IObjectBase projectSettingsElement = torneTecNodeData.Entities.ProjectSettings.TopNodes.First();
 
           bool? isPrepared4MultipleBussesOnCN = BusCfgEntities.ProjectSettings.Data.PreparedForMultipleBussesOnCN.GetValue(projectSettingsElement);
           if (isPrepared4MultipleBussesOnCN.HasValue && isPrepared4MultipleBussesOnCN.Value)
@@ -380,6 +378,19 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CommonHelpers
             sendingEcusOfKmatrixSignal = kmatrixPorts.SelectMany(el => GetSendingEcuOfKmatrixSignalInstance(el, ignoreVariantSignals, flexRayChannelName)).Distinct();
             
             return sendingEcusOfKmatrixSignal;
+        }
+
+        private static IEnumerable<IObjectBase> GetSendingEcuOfKmatrixSignalInstance(IObjectBase kmatrixSignalInstance, bool ignoreVariantSignals, string flexRayChannelName)
+        {
+            // An unset IsVariant counts as not variant.
+            bool? isVariant = KMatrixEntities.SignalInstance.Data.IsVariant.GetValue(kmatrixSignalInstance);
+            if (ignoreVariantSignals && isVariant == true)
+                return Enumerable.Empty<IObjectBase>();
+
+            // Only the out-ports on the requested channel send the signal instance.
+            IEnumerable<IObjectBase> sendingPorts = KMatrixEntities.SignalInstance.Relations.IsChildOfKMatrixAbstractPort.Children(kmatrixSignalInstance)
+                .Where(port => KMatrixEntities.OutPort.CanHandleEntity(port) && PortIsConnectedWithChannel(port, flexRayChannelName));
+            return sendingPorts.SelectMany(port => KMatrixEntities.AbstractPort.Relations.IsChildOfKMatrixECU.Children(port));
         }
 
         public static IEnumerable<int> GetMembershipIdsByController(IObjectBase controller)
