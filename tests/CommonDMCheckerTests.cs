@@ -169,8 +169,7 @@ namespace AbstractGenerator.Tests
         {
             Element ecu = m_Data.Store.Add("BusCfgECU", "ecu").Set("BoardType", ESupportedBoardType.FRGateway);
             Element settings = m_Data.Store.Add("BusCfgProjectSettings", "settings").Set("PreparedForMultipleBussesOnCN", true).Set("ConfigurationId", 3u);
-            m_Data.Store.Add("BusCfgCommunicationTask", "task").Children.Add(m_Data.Get("p1"));
-            m_Data.Get("p1").Parents.Add(m_Data.Get("task"));
+            Element taskPort = m_Data.Store.Add("BusCfgOutPort", "p5", m_Data.Store.Add("BusCfgCommunicationTask", "task"));
 
             Assert.True(CommonDMChecker.SmartHILHardwareSelected(CommonDMChecker.BusCfgData));
             ecu.Set("BoardType", ESupportedBoardType.Other);
@@ -183,7 +182,7 @@ namespace AbstractGenerator.Tests
             BusDataStore other = new BusDataStore();
             other.Add("BusCfgProjectSettings", "settings").Set("PreparedForMultipleBussesOnCN", true).Set("ConfigurationId", 5u);
             Assert.Equal("_c5", CommonDMChecker.GetConfigIdAsVariablePostfix(other.BusCfgData()));
-            Assert.True(CommonDMChecker.IsConnectedWithTask(m_Data.Get("p1")));
+            Assert.True(CommonDMChecker.IsConnectedWithTask(taskPort));
             Assert.False(CommonDMChecker.IsConnectedWithTask(m_Data.Get("p2")));
             Assert.False(CommonDMChecker.ComClusterHasTransmissionModes(CommonDMChecker.KMatrixEntities));
             m_Data.Store.Add("KMatrixTransmissionModeDeclaration", "mode");
