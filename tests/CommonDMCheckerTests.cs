@@ -140,6 +140,8 @@ namespace AbstractGenerator.Tests
             Assert.Equal(new[] { 1, 2, 4 }, CommonDMChecker.GetAllMemberships(CommonDMChecker.BusCfgData).OrderBy(id => id));
             Assert.Equal(new[] { 2 }, CommonDMChecker.GetAllMemberships(CommonDMChecker.BusCfgData, EMembershipDirection.RX));
             Assert.Equal(new[] { "ShortE1" }, CommonDMChecker.GetEcuShortNameByMembership(CommonDMChecker.KMatrixData, CommonDMChecker.BusCfgData, 1));
+            m_Rx.Set("MonitoringCCMembership", null);
+            Assert.Equal(new[] { "ShortE2" }, CommonDMChecker.GetEcuShortNameByMembership(CommonDMChecker.KMatrixData, CommonDMChecker.BusCfgData, 2));
         }
 
         [Fact]
@@ -151,6 +153,11 @@ namespace AbstractGenerator.Tests
             Assert.False(CommonDMChecker.ControllerIsUsedForMembershipOperation(m_Data.Controller, EMembershipDirection.TX));
             m_Tx.Set("ECUDisableMode", EECUDisableMode.Enabled);
             Assert.True(CommonDMChecker.ControllerIsUsedForMembershipOperation(m_Data.Controller, EMembershipDirection.TX));
+            // A membership without a TX, RX or monitoring id is no match, and no error.
+            m_Tx.Set("TxCCMembership", null);
+            m_Rx.Set("MonitoringCCMembership", null);
+            Assert.False(CommonDMChecker.ControllerIsUsedForMembershipOperation(m_Data.Controller, EMembershipDirection.TX));
+            Assert.True(CommonDMChecker.ControllerIsUsedForMembershipOperation(m_Data.Controller));
         }
 
         [Fact]

@@ -71,12 +71,15 @@ namespace AbstractGenerator.Tests
         public void FlushCode_WithBackup_CopiesOldFileBesideIt_AndSkipsDeletedFiles()
         {
             File.WriteAllText(InDir("gen.c"), "old");
+            File.WriteAllText(InDir("gen.h"), "old header");
             m_Generator.Files.InstantiateCodeFile(EFileType.CSource, InDir("gen.c")).AddCodeLine(ECodeSection.ExecBlock, "new");
+            m_Generator.Files.InstantiateCodeFile(EFileType.CHeader, InDir("gen.h"));
             m_Generator.Files.DeleteCodeFile(m_Generator.Files.InstantiateCodeFile(EFileType.CSource, InDir("dropped.c")));
 
             m_Generator.Files.FlushCode(true);
 
-            Assert.Equal("old", File.ReadAllText(InDir("gen.bak")));
+            Assert.Equal("old", File.ReadAllText(InDir("gen.c.bak")));
+            Assert.Equal("old header", File.ReadAllText(InDir("gen.h.bak")));
             Assert.Equal(new[] { "new" }, File.ReadAllLines(InDir("gen.c")));
             Assert.False(File.Exists(InDir("dropped.c")));
         }

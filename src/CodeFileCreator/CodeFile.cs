@@ -107,7 +107,6 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CodeFileCreator
         internal void FlushCode(bool createBackupFile)
         {
             CodeSection cs;
-            StreamWriter file = null;
 
             // get directory
             if (Path.GetDirectoryName(m_FullFilePath).Length > 0)
@@ -118,14 +117,14 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CodeFileCreator
             // backup
             if (createBackupFile && File.Exists(m_FullFilePath))
             {
-                // The backup goes next to the file and the extension is replaced, so "a.c" and
-                // "a.h" share "a.bak" and the later copy overwrites the earlier.
-                string backupName = Path.ChangeExtension(m_FullFilePath, ".bak");
+                // The backup goes next to the file and keeps its extension, so "a.c" and "a.h"
+                // get "a.c.bak" and "a.h.bak".
+                string backupName = m_FullFilePath + ".bak";
                 System.IO.File.Copy(m_FullFilePath, backupName, true);
             }
 
             // create
-            file = System.IO.File.CreateText(m_FullFilePath);
+            using StreamWriter file = System.IO.File.CreateText(m_FullFilePath);
 
             if (m_FileSections.ContainsKey(ECodeSection.StartFileBlock.ToString()))
             {
@@ -179,7 +178,7 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CodeFileCreator
                 cs.FlushCodeSection(file);
             }
 
-            // If a section write throws, the writer is not closed and the file handle stays open.
+            // If a section write throws, the using declaration still closes the writer.
             file.Close();
         }
 

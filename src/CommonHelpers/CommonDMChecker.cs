@@ -97,9 +97,9 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CommonHelpers
                         if (eMembershipDirection.HasFlag(EMembershipDirection.RX))
                             ecuMembershipIds.Add(BusCfgEntities.ECUMembership.Data.RxCCMembership.GetValue(ecuMembership));
 
-                        // A membership id of -1 or 0 marks "no membership" and must never count as
-                        // a match, so both values are dropped before comparing.
-                        ecuMembershipIds = ecuMembershipIds.Except(new int?[] { -1, 0 }).ToList();
+                        // A missing membership id, -1 or 0 marks "no membership" and must never
+                        // count as a match, so all three are dropped before comparing.
+                        ecuMembershipIds = ecuMembershipIds.Except(new int?[] { null, -1, 0 }).ToList();
                         foreach (int portMembershipId in ecuMembershipIds)
                         {
                             // A membership counts only when its ECU is explicitly Enabled; a null
@@ -121,9 +121,9 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CommonHelpers
                     EECUDisableMode? ecuDisableMode = BusCfgEntities.ECUMembership.Data.ECUDisableMode.GetValue(ecuMembership);
                     int? txMembershipId = BusCfgEntities.ECUMembership.Data.TxCCMembership.GetValue(ecuMembership);
 
-                    // The cast throws when TxCCMembership has no value, because it runs before the
-                    // "> 0" test; the positive check only keeps 0 and negative ids from matching.
-                    if (membershipIds.Contains((int)txMembershipId) && txMembershipId > 0 &&
+                    // The "> 0" test runs before the cast, so a missing TxCCMembership, 0 and
+                    // negative ids never match.
+                    if (txMembershipId > 0 && membershipIds.Contains((int)txMembershipId) &&
                         ecuDisableMode.HasValue && ecuDisableMode.Value.Equals(EECUDisableMode.Enabled))
                         return true;
                 }
@@ -448,11 +448,10 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CommonHelpers
                 IEnumerable<IObjectBase> abstractPorts = BusCfgEntities.ECUMembership.Relations.IsParentOfBusCfgAbstractPort.Children(ecuMembership);
                 if (abstractPorts.Any())
                 {
-                    // Value throws when an ECU membership with ports lacks any of its RX, TX or
-                    // monitoring ids.
-                    int rxMembership = ecuMembershipData.RxCCMembership.GetValue(ecuMembership).Value;
-                    int txMembership = ecuMembershipData.TxCCMembership.GetValue(ecuMembership).Value;
-                    int monMembership = ecuMembershipData.MonitoringCCMembership.GetValue(ecuMembership).Value;
+                    // A missing RX, TX or monitoring id matches no membership id.
+                    int? rxMembership = ecuMembershipData.RxCCMembership.GetValue(ecuMembership);
+                    int? txMembership = ecuMembershipData.TxCCMembership.GetValue(ecuMembership);
+                    int? monMembership = ecuMembershipData.MonitoringCCMembership.GetValue(ecuMembership);
                     
                     string ecuId = ecuMembershipData.EcuID.GetValue(ecuMembership);
                     if (membershipId == rxMembership)
