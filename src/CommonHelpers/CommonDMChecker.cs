@@ -371,11 +371,9 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CommonHelpers
             if (!KMatrixEntities.Signal.CanHandleEntity(kmatrixSignal))
                 throw new IncorrectEntityTypeException(KMatrixEntities.Element.Data.Id.GetValue(kmatrixSignal), KMatrixEntities.Element.Data.EntityTypeName.GetValue(kmatrixSignal));
 
-            IEnumerable<IObjectBase> sendingEcusOfKmatrixSignal = Enumerable.Empty<IObjectBase>();
-
-            IEnumerable<IObjectBase> kmatrixPorts = KMatrixEntities.Signal.Relations.IsParentOfKMatrixSignalInstance.Children(kmatrixSignal);
+            IEnumerable<IObjectBase> kmatrixSignalInstances = KMatrixEntities.Signal.Relations.IsParentOfKMatrixSignalInstance.Children(kmatrixSignal);
             // Distinct removes an ECU that sends the signal through more than one signal instance.
-            sendingEcusOfKmatrixSignal = kmatrixPorts.SelectMany(el => GetSendingEcuOfKmatrixSignalInstance(el, ignoreVariantSignals, flexRayChannelName)).Distinct();
+            IEnumerable<IObjectBase> sendingEcusOfKmatrixSignal = kmatrixSignalInstances.SelectMany(el => GetSendingEcuOfKmatrixSignalInstance(el, ignoreVariantSignals, flexRayChannelName)).Distinct();
             
             return sendingEcusOfKmatrixSignal;
         }
