@@ -71,8 +71,6 @@ namespace torneTec.FlexRayMM.AbstractGenerator
       m_Type = Type;
       m_Configurable = Configurable;
       m_SendMessage = SendMessage;
-      // Overwritten below by value; the final Value is always the passed argument.
-      m_Value = null;
       m_Min = Min; 
       m_Max = Max; 
       m_Value = value;

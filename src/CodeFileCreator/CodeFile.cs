@@ -90,9 +90,7 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CodeFileCreator
 
             // The delegate stays bound to this section, so lines added later through it still end
             // up in this file.
-            AddCodeLine addCL = new AddCodeLine(cs.AddCodeLine);
-
-            return addCL;
+            return new AddCodeLine(cs.AddCodeLine);
         }
 
         public int GetNumberOfSectionLines(ECodeSection codeSection)

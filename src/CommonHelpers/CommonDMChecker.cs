@@ -411,11 +411,9 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CommonHelpers
             List<IObjectBase> connectedHilPorts = new List<IObjectBase>();
             foreach (IRelationAccessor relation in relations)
             {
-                var ports = relation.Children(controller);
-                connectedHilPorts.AddRange(ports);
+                connectedHilPorts.AddRange(relation.Children(controller));
             }
-            IEnumerable<int> membershipIdsOfPortSet = GetMembershipIdsOfPortSet(eMembershipDirection, connectedHilPorts);
-            return membershipIdsOfPortSet;
+            return GetMembershipIdsOfPortSet(eMembershipDirection, connectedHilPorts);
         }
 
         public static IEnumerable<uint> GetBufferOperatedSlotIdsByMembership(IBusCfgData torneTecNodeData, int membershipId, EMembershipDirection eMembershipDirection, EFlexRayChannelName eFlexRayChannelName)
