@@ -349,9 +349,9 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CommonHelpers
             if (inDualChannelSystem)
             {
                 StringBuilder sb = new StringBuilder();
-                // Only direction 1 with common TX buffer mode gets the shared "_chAB" suffix;
+                // Only the TX direction with common TX buffer mode gets the shared "_chAB" suffix;
                 // every other case names the element's own channel, e.g. "_chA" or "_chB".
-                if (GetCommonBufferModeFrom(hilElement) && direction == 1)
+                if (GetCommonBufferModeFrom(hilElement) && direction == (int)EMembershipDirection.TX)
                 {
                     sb.Append("_chAB");
                 }
