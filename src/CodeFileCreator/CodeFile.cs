@@ -121,7 +121,8 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CodeFileCreator
                 System.IO.File.Copy(m_FullFilePath, backupName, true);
             }
 
-            // create
+            // create; the using declaration closes the writer at the end, also when a section
+            // write throws.
             using StreamWriter file = System.IO.File.CreateText(m_FullFilePath);
 
             if (m_FileSections.ContainsKey(ECodeSection.StartFileBlock.ToString()))
@@ -175,9 +176,6 @@ namespace torneTec.FlexRayMM.AbstractGenerator.CodeFileCreator
                 cs = m_FileSections[ECodeSection.EndFileBlock.ToString()];
                 cs.FlushCodeSection(file);
             }
-
-            // If a section write throws, the using declaration still closes the writer.
-            file.Close();
         }
 
         public string FileName
